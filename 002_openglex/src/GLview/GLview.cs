@@ -390,7 +390,7 @@ namespace GLview
 
         public dxDevice(openglex.Viewer owner, int index)
         {
-            myRenderingTestContext = new openglex.gvRenderingTest(owner, "DX");
+            myRenderingTestContext = new openglex.gvRenderingTest(owner, null, "DX");
             myOwner = owner;
             myIndex = index;
             ReadTreeView(-2);

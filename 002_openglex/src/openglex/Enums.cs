@@ -13,4 +13,12 @@ namespace openglex
         sRGB,
         HDR
     }
+
+    public enum TEST_SCENE
+    {
+        Cube,
+        Multiple_Cubes,
+        Iron_Fist_Boxing_King,
+        Iron_Fist_Boxing_Kings
+    }
 }

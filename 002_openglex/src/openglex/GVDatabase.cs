@@ -69,7 +69,7 @@ namespace openglex
                 return false;
             }
 
-            Win32.oevClientLoadBinary(aFilePath, renderer);
+            Win32.oevClientLoadBinary(aFilePath);
 
             myExtensions = new List<GVExtension>();
             myRenderers = new List<GVRenderer>();

@@ -70,6 +70,12 @@ namespace openglex
         public static extern IntPtr oevClientGetVkReport(int renderer);
 
         [DllImport("infogl.dll", CallingConvention = CallingConvention.Cdecl)]
+        public static extern IntPtr oevClientGetDXReport(int renderer);
+
+        [DllImport("infogl.dll", CallingConvention = CallingConvention.Cdecl)]
+        public static extern IntPtr oevClientGetDXVendorTree();
+
+        [DllImport("infogl.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr oevClientGetUpdateReport();
 
         [DllImport("infogl.dll", CallingConvention = CallingConvention.Cdecl)]

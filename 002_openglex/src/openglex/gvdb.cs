@@ -5,19 +5,11 @@ using System.Collections;
 using System.Linq;
 using System.Security.Policy;
 
-using ir;
 using System.Runtime.InteropServices;
 
 
 using System.IO;
-using Amazon.S3.Model;
 using System.Text;
-using Amazon.CognitoIdentity;
-using Amazon.S3;
-using Amazon;
-using static openglex.DB;
-using static openglex.oevShared;
-using GLVIEW.DataView.Shared;
 
 namespace openglex
 {

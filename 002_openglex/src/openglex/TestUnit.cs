@@ -1,0 +1,7 @@
+namespace openglex
+{
+    public static class TestUnit
+    {
+        public static bool FastBoot = false;
+    }
+}
