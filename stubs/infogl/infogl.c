@@ -3,7 +3,8 @@
  * which is not to be had here. It scans and draws nothing: each entry that returns text gives the file
  * of its data folder that is named after the entry and its argument ("" where there is none). The data
  * folder is the one that INFOGL_DATA names, read at each call, else the sample folder "infogl" beside
- * this library. Only the entries that GLview calls.
+ * this library. A rendering test run keeps its request, and its report lists the tests that it names,
+ * unmeasured. Only the entries that GLview calls.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -69,6 +70,50 @@ const char *oevClientGetGLReport(int renderer) { return serve("oevClientGetGLRep
 const char *oevClientGetVkReport(int renderer) { return serve("oevClientGetVkReport_%d.txt", renderer); }
 const char *oevClientGetDXReport(int renderer) { return serve("oevClientGetDXReport_%d.txt", renderer); }
 const char *oevClientGetDXVendorTree(void) { return serve("oevClientGetDXVendorTree.xml"); }
+
+static char *request;
+
+void oevRunRenderingTests(const char *szRequest)
+{
+    free(request);
+    request = strdup(szRequest);
+}
+
+/* the text of the element <tag> of the last request, "" where there is none */
+static void field(const char *tag, char *value, size_t size)
+{
+    char open[64];
+    snprintf(open, sizeof open, "<%s>", tag);
+    const char *start = request == NULL ? NULL : strstr(request, open);
+    value[0] = 0;
+    if (start != NULL)
+    {
+        start += strlen(open);
+        snprintf(value, size, "%.*s", (int)strcspn(start, "<"), start);
+    }
+}
+
+const char *oevClientGetReportTests(int renderer)
+{
+    char tests[4096], used[64], scene[64], width[64], height[64], duration[64], *next = NULL;
+    field("test", tests, sizeof tests);
+    field("renderer", used, sizeof used);
+    field("scene", scene, sizeof scene);
+    field("width", width, sizeof width);
+    field("height", height, sizeof height);
+    field("duration", duration, sizeof duration);
+
+    free(text);
+    size_t size;
+    FILE *out = open_memstream(&text, &size);
+    fputs("<tests>", out);
+    for (char *name = strtok_r(tests, ";", &next); name != NULL; name = strtok_r(NULL, ";", &next))
+        fprintf(out, "<test name=\"%s\" version=\"%s\" renderer=\"%s\" scene=\"%s\" display=\"%s x %s\" duration=\"%s\" result=\"not drawn\"/>",
+                name, name, used, scene, width, height, duration);
+    fputs("</tests>", out);
+    fclose(out);
+    return text;
+}
 
 static int save(const char *path, const char *report)
 {

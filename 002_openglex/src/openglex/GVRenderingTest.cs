@@ -135,7 +135,7 @@ namespace openglex
                 anisoEl.InnerText = anisotropy.ToString();
                 multisampleEl.InnerText = multisample.ToString();
                 textureL2El.InnerText = textureLod.ToString();
-                pixelFormat.InnerText = SelectedPixelFormat.ToString();
+                pixelFormat.InnerText = SelectedPixelFormat == null ? "" : SelectedPixelFormat.ToString();
                 fbEnableEl.InnerText = fbEnable.ToString();
                 fbFormatEl.InnerText = fbFormat.ToString();
                 durationEl.InnerText = "6"; // seconds
