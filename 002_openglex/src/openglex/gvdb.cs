@@ -215,7 +215,7 @@ namespace openglex
             {
                 if (Value == null)
                 {
-                    return "req";
+                    return ReadAttr("req");
                 }
                 else
                 {
@@ -929,12 +929,12 @@ namespace openglex
                 string part = parts[i];
                 newAlias = newAlias + "_" + part;
             }
-            if ((GetAttribute(ROOT_NAME, "ext[@name=\"" + newAlias + "\"]") != null) && (newAlias != name))
+            if ((SelectSingleNode(ROOT_NAME + "/extensions/ext[@name=\"" + newAlias + "\"]") != null) && (newAlias != name))
             {
                 XmlAttribute a = (XmlAttribute)xExt.Attributes["alias"];
                 if (a == null)
                 {
-                    a = CreateAttribute("alias", "");
+                    a = m_XmlDocument.CreateAttribute("alias");
                     xExt.Attributes.Append(a);
                 }
                 if (a.Value == "")
@@ -954,7 +954,7 @@ namespace openglex
                 XmlAttribute attri = m_XmlDocument.CreateAttribute("name");
                 attri.Value = extension;
                 newEXT.Attributes.Append(attri);
-                m_XmlDocument.SelectSingleNode("glview").AppendChild(newEXT);
+                m_XmlDocument.SelectSingleNode("glview/extensions").AppendChild(newEXT);
             }
             return isNew;
         }
