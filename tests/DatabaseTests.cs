@@ -33,6 +33,7 @@ public class DatabaseTests
 
         Assert.Equal(new[] { "GL_ARB_bindless_texture", "GL_EXT_texture_filter_anisotropic", "GL_NV_mesh_shader" }, db.Extensions.Select(e => e.name));
         Assert.Equal("GL 4.0", db.Extensions.First().req);
+        Assert.Equal(new[] { "glGetTextureHandleARB" }, db.Extensions.First().functions);
         Assert.Equal("566.14.0", db.GetHighestDriver(Rtx));
         db.FilterOperatingSystem = "Win";
         Assert.Equal(new[] { "ATI Technologies Inc.", "NVIDIA Corporation" }, db.Vendors.Select(v => v.name));
@@ -72,6 +73,8 @@ public class DatabaseTests
         Assert.Equal("1", db.AddRenderer(Rtx, null, "NVIDIA Corporation", "560.94.0", "Win", DateTime.Now));
         Assert.Null(db.AddRenderer(Rtx, null, "NVIDIA Corporation", "560.94.0", "Win", DateTime.Now));
         Assert.Equal("2", db.AddRenderer(Rtx, null, "NVIDIA Corporation", "566.14.0", "Win", DateTime.Now));
+        Assert.Equal("0x2503", db.AddRenderer(Rtx, "0x2503", "NVIDIA Corporation", "566.14.0", "Win", DateTime.Now));
+        Assert.Null(db.AddRenderer(Rtx, "0x2503", "NVIDIA Corporation", "566.14.0", "Win", DateTime.Now));
 
         Assert.True(db.AddExtension("GL_EXT_texture_filter_anisotropic"));
         Assert.False(db.AddExtension("GL_EXT_texture_filter_anisotropic"));

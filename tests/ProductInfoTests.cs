@@ -26,6 +26,7 @@ public class ProductInfoTests
         Assert.Equal("1A2B", info.CrcWin32);
         Assert.True(info.IsNewerThan("7.1.9"));
         Assert.False(info.IsNewerThan("7.3.0"));
+        Assert.True(Read("<product><version>10.0.0</version></product>").IsNewerThan("9.5.0"));
         Assert.Null(Read("<product><version>1</version></product>").CrcWin32);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -35,6 +36,7 @@ public class RenderingTests
         test.SaveResults(path);
         string[] lines = File.ReadAllLines(path);
         Assert.Equal("Date, Version, Build, Renderer, Name, Result, Scene, Display", lines[0]);
+        Assert.InRange(DateTime.Parse(lines[1].Split(',')[0]), DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
         Assert.Equal(3, lines.Length);
         Assert.EndsWith(",4.6,1.0.0.0,12,4.6,not drawn,1,1920 x 1080", lines[2]);
     }
@@ -85,5 +87,6 @@ public class RenderingTests
         payload = Payload(new dxDevice(viewer, 0).myRenderingTestContext);
         Assert.Equal("", payload["pixelformat"].InnerText);
         Assert.Equal("11.0;12.0", payload["test"].InnerText);
+        Assert.Equal("", Payload(new gvRenderingTest(viewer, null, "Metal"))["test"].InnerText);
     }
 }

@@ -289,7 +289,7 @@ namespace GLview
             XmlNode propertiesNode = myExtensionsOrFeaturesTreeDocument.SelectSingleNode("//item[@text_id=\"" + 163.ToString() + "\"]");
             if (propertiesNode != null)
             {
-                XmlNode node = propertiesNode.SelectSingleNode("//item[@text_id=\"" + key + "\"]");
+                XmlNode node = propertiesNode.SelectSingleNode(".//item[@text_id=\"" + key + "\"]");
                 if (node != null)
                 {
                     return node.Attributes["text"].Value;
@@ -303,7 +303,7 @@ namespace GLview
             XmlNode propertiesNode = myExtensionsOrFeaturesTreeDocument.SelectSingleNode("//item[@text_id=\"" + 163.ToString() + "\"]");
             if (propertiesNode != null)
             {
-                XmlNode node = propertiesNode.SelectSingleNode("//item[@text_id=\"" + key + "\"]");
+                XmlNode node = propertiesNode.SelectSingleNode(".//item[@text_id=\"" + key + "\"]");
                 if (node != null)
                 {
                     return node.Attributes["text"].Value;
@@ -497,7 +497,7 @@ namespace GLview
                 XmlNode node = myValidationLayers.SelectSingleNode("//item[@uid=\"" + this.myIndex.ToString() + "\"]");
                 if (node != null)
                 {
-                    XmlNode index = node.SelectSingleNode("//item[@uid=\"" + id.ToString() + "\"]");
+                    XmlNode index = node.SelectSingleNode(".//item[@uid=\"" + id.ToString() + "\"]");
                     if (index != null)
                     {
                         int r = int.Parse(index.Attributes["text"].Value);

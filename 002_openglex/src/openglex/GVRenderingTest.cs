@@ -167,7 +167,8 @@ namespace openglex
                     {
                         testEl.InnerText = testEl.InnerText + ";" + test;
                     }
-                    testEl.InnerText = testEl.InnerText.Substring(1);
+                    if (testEl.InnerText.Length > 0)
+                        testEl.InnerText = testEl.InnerText.Substring(1);
                 }
                 root.AppendChild(renderer);
                 root.AppendChild(optEl);
@@ -354,11 +355,12 @@ namespace openglex
         public void SaveResults(string FileName)
         {
             string Build = Owner.BuildDetails;
-            string Date = File.GetLastWriteTimeUtc(FileName).ToString();
+            string Date = DateTime.UtcNow.ToString();
 
             using (StreamWriter stream = new StreamWriter(File.Open(FileName, FileMode.Append)))
             {
-                stream.WriteLine("Date, Version, Build, Renderer, Name, Result, Scene, Display");
+                if (stream.BaseStream.Length == 0)
+                    stream.WriteLine("Date, Version, Build, Renderer, Name, Result, Scene, Display");
                 foreach (var test in Results)
                 {
                     stream.WriteLine(Date + "," + test.version + "," + Build + "," + test.renderer + "," + test.name + "," + test.result + "," + test.scene + "," + test.display);

@@ -123,7 +123,7 @@ namespace openglex
             return "";
         }
 
-        private static Tuple<int, int, int> VersionToTuple(string versionString)
+        internal static Tuple<int, int, int> VersionToTuple(string versionString)
         {
             string[] versionParts = versionString.Split(' ')[0].Split('.');
             if (versionParts.Length >= 3 &&

@@ -370,7 +370,7 @@ namespace openglex
                 XmlNode item = m_DocMain.SelectSingleNode("//item[@text_id=\"" + (577).ToString() + "\"]");
                 if (item != null)
                 {
-                    XmlNode item2 = item.SelectSingleNode("//item[@text_id=\"" + (579).ToString() + "\"]");
+                    XmlNode item2 = item.SelectSingleNode(".//item[@text_id=\"" + (579).ToString() + "\"]");
                     if (item2 != null)
                     {
                         return item2.Attributes["text"].Value;

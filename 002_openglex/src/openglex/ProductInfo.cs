@@ -11,7 +11,7 @@ namespace openglex
 
 		public bool IsNewerThan(string current)
 		{
-			return Version.CompareTo(current) > 0;
+			return new System.Version(Version).CompareTo(new System.Version(current)) > 0;
 		}
 
 		public string Title { get { return ReadInnerText("title"); } }

@@ -116,6 +116,7 @@ namespace openglex
                     catch (Exception e)
                     {
                         myErrorCount += 1;
+                        if (myLastError.Length > 0) myLastError += "\n";
                         myLastError += e.Message;
                     }
                 }

@@ -324,10 +324,10 @@ namespace openglex
                 else
                 {
                     List<string> ret = new List<string>();
-                    XmlNodeList funcs = Node.SelectNodes("functions");
+                    XmlNodeList funcs = Node.SelectNodes("function");
                     foreach (XmlNode f in funcs)
                     {
-                        ret.Add(f.Attributes["name"].Value);
+                        ret.Add(f.InnerText);
                     }
                     return ret;
                 }
@@ -968,7 +968,7 @@ namespace openglex
                 root.AppendChild(renderers);
             }
             root = m_XmlDocument.SelectSingleNode("glview/renderers");
-            XmlNodeList list = root.SelectNodes("renderer[@name=\"" + ((szDeviceId != null) ? szDeviceId : value) + "\"]");
+            XmlNodeList list = root.SelectNodes("renderer[@" + ((szDeviceId != null) ? "id=\"" + szDeviceId : "name=\"" + value) + "\"]");
             bool isNewAlso = false;
 
             if (list.Count > 0)
@@ -1063,7 +1063,7 @@ namespace openglex
                 {
                     return "";
                 }
-                szVersions.Sort();
+                szVersions = szVersions.OrderBy(v => BinaryDatabase.VersionToTuple(v)).ThenBy(v => v).ToList();
                 return szVersions[szVersions.Count - 1];
             }
             else
