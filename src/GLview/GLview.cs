@@ -318,7 +318,7 @@ namespace GLview
             if (node != null)
             {
                 string image = node.Attributes?["image0"]?.Value;
-                if (image == "18")
+                if (image == openglex.Img.IMG_VALID.ToString())
                 {
                     return "1";
                 }

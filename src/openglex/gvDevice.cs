@@ -279,7 +279,7 @@ namespace openglex
         {
             get
             {
-                return GetDocMainValue(366);
+                return GetDocMainValue(GLview.Ids.IDS_MEMORY);
             }
         }
 
@@ -367,10 +367,10 @@ namespace openglex
         {
             get
             {
-                XmlNode item = m_DocMain.SelectSingleNode("//item[@text_id=\"" + (577).ToString() + "\"]");
+                XmlNode item = m_DocMain.SelectSingleNode("//item[@text_id=\"" + GLview.Ids.IDS_VK.ToString() + "\"]");
                 if (item != null)
                 {
-                    XmlNode item2 = item.SelectSingleNode(".//item[@text_id=\"" + (579).ToString() + "\"]");
+                    XmlNode item2 = item.SelectSingleNode(".//item[@text_id=\"" + GLview.Ids.IDS_VULKAN_VERSION.ToString() + "\"]");
                     if (item2 != null)
                     {
                         return item2.Attributes["text"].Value;
@@ -384,7 +384,7 @@ namespace openglex
         {
             get
             {
-                XmlNode item = m_DocMain.SelectSingleNode("//item[@text_id=\"" + (192).ToString() + "\"]");
+                XmlNode item = m_DocMain.SelectSingleNode("//item[@text_id=\"" + GLview.Ids.IDS_COMPLIANCE.ToString() + "\"]");
                 if (item != null)
                 {
                     XmlNodeList sbl = item.SelectNodes("//item[@name=\"PUSHS\"]"); // strings boxes
@@ -399,7 +399,7 @@ namespace openglex
         {
             get
             {
-                return GetDocMainText(409);
+                return GetDocMainText(GLview.Ids.IDS_DIRECTX_VERSION);
             }
         }
 
@@ -407,7 +407,7 @@ namespace openglex
         {
             get
             {
-                return GetDocMainText(410);
+                return GetDocMainText(GLview.Ids.IDS_DIRECTX_SHADERMODEL);
             }
         }
 
@@ -416,7 +416,7 @@ namespace openglex
             get
             {
                 string xml = "";
-                if (m_DocMain.SelectSingleNode("//item[@text_id=\"" + (192).ToString() + "\"]") != null)
+                if (m_DocMain.SelectSingleNode("//item[@text_id=\"" + GLview.Ids.IDS_COMPLIANCE.ToString() + "\"]") != null)
                     return xml.Replace("\\\\line", "\r\n").Replace("\\\\b0", "").Replace("\\\\i0", "").Replace(
                         "\\\\b", "").Replace("\\\\i", "").Replace("\\i0", "");
                 return xml;

@@ -714,29 +714,29 @@ namespace openglex
         {
             if (value == null)
             {
-                return 14;
+                return Img.IMG_WIN;
             }
             if (value == "Mac")
             {
-                return 23;
+                return Img.IMG_MACOS;
             }
             if (value == "Android")
             {
-                return 43;
+                return Img.IMG_ANDROID;
             }
             if (value == "Linux")
             {
-                return 24;
+                return Img.IMG_LINUX;
             }
             if (value == "Be")
             {
-                return 42;
+                return Img.IMG_BE;
             }
             if (value.Contains("iOS"))
             {
-                return 41;
+                return Img.IMG_IOS;
             }
-            return 14;
+            return Img.IMG_WIN;
         }
 
         private Dictionary<string, int> hVendorImageIcon = new Dictionary<string, int>();

@@ -171,8 +171,8 @@ namespace GLview.Export
             var i1 = IntAttr(n, "image1");
             if (i0.HasValue) imgs.Add(i0.Value);
             if (i1.HasValue) imgs.Add(i1.Value);
-            if (imgs.Contains(19)) return "✗";
-            if (imgs.Contains(18)) return "✓";
+            if (imgs.Contains(openglex.Img.IMG_INVALID)) return "✗";
+            if (imgs.Contains(openglex.Img.IMG_VALID)) return "✓";
             return string.Empty;
         }
 
