@@ -691,7 +691,6 @@ namespace GLview
                 XmlNode node = myValidationLayers.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
                 if (node != null)
                 {
-                    XmlNodeList nodes = node.SelectNodes("//item[@name=\"PUSHS\"]");
                     string[] parts = GetStringFromIndex(Ids.IDS_VERSIONS).Split('.');
                     return parts[0] + '.' + parts[1];
                 }

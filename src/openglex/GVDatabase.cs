@@ -76,8 +76,8 @@ namespace openglex
 
             using (BinaryReader reader = new BinaryReader(new FileStream(aFilePath, FileMode.Open, FileAccess.Read)))
             {
-                byte[] header = reader.ReadBytes(4);
-                long versionNumber = reader.ReadInt64();
+                reader.ReadBytes(4);
+                reader.ReadInt64();
                 int numExtensions = reader.ReadInt32();
                 for (int i = 0; i < numExtensions; i++)
                 {

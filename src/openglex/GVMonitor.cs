@@ -13,10 +13,9 @@ namespace openglex
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(owner.ClientGetDisplayModeList(node.Attributes["id"].Value));
-            XmlNodeList modeList = doc.SelectNodes("//mode");
             DisplayModes = new ObservableCollection<gvDisplayMode>();
             int index = 0;
-            foreach (XmlNode mode in modeList)
+            foreach (XmlNode mode in doc.SelectNodes("//mode"))
             {
                 DisplayModes.Add(new gvDisplayMode(mode, index));
                 ++index;

@@ -15,7 +15,7 @@ namespace openglex
             XmlAttribute attr = Node.Attributes[value];
             if (attr == null)
                 return false;
-            return attr.Value == "1" ? true : (attr.Value == "True" ? true : false);
+            return attr.Value == "1" || attr.Value == "True";
         }
 
         public override string ToString()

@@ -119,7 +119,7 @@ namespace openglex
                 }
                 else if (Api == "Vulkan")
                 {
-                    renderer.InnerText = (11 + 2).ToString();
+                    renderer.InnerText = "13";
                     if (IsExclusiveFs)
                     {
                         val |= WGLDIAG_OPTION_FS_EX;
@@ -249,9 +249,8 @@ namespace openglex
                 Console.WriteLine(ex.Message);
             }
 
-            XmlNodeList testList = doc.SelectNodes("test/t");
-            TestList = new System.Collections.Generic.List<string>();
-            foreach (XmlNode test in testList)
+            TestList = new List<string>();
+            foreach (XmlNode test in doc.SelectNodes("test/t"))
             {
                 string t = test.Attributes["name"].Value;
 
@@ -340,11 +339,9 @@ namespace openglex
                 if (!HasRan)
                     return null;
                 XmlDocument doc = new XmlDocument();
-                string x = Owner.ClientGetReportTest(renderer);
-                doc.LoadXml(x);
+                doc.LoadXml(Owner.ClientGetReportTest(renderer));
                 ObservableCollection<gvRenderingTestParameter> p = new ObservableCollection<gvRenderingTestParameter>();
-                XmlNodeList n = doc.SelectNodes("//test");
-                foreach (XmlNode node in n)
+                foreach (XmlNode node in doc.SelectNodes("//test"))
                 {
                     p.Add(new gvRenderingTestParameter(this, node));
                 }

@@ -36,10 +36,10 @@ namespace openglex
 
         public bool AddCpu(string Name, string Specification, int Model, int Family, int ExtModel, int ExtFamily, int Stepping, string Signature, System.DateTime t)
         {
-            System.Xml.XmlNode root = m_XmlDocument.SelectSingleNode(ROOT_NAME);
+            XmlNode root = m_XmlDocument.SelectSingleNode(ROOT_NAME);
             root = root.SelectSingleNode("processors");
 
-            System.Xml.XmlNode node = root.SelectSingleNode("cpu[@id=\"" + Signature + "\"]");
+            XmlNode node = root.SelectSingleNode("cpu[@id=\"" + Signature + "\"]");
             if (node == null)
             {
                 node = m_XmlDocument.CreateElement("cpu");

@@ -246,7 +246,7 @@ namespace openglex
                     {null, null},
                 };
                 int i = 0;
-                string m_ImageSource = null;
+                string imageSource = null;
 
                 while (mapping[i, 0] != null)
                 {
@@ -254,16 +254,16 @@ namespace openglex
                     {
                         if (i == 0 && m_GLRenderer.Contains("Pro"))
                         {
-                            m_ImageSource = Owner.GetImageSource("radeonpro.png");
+                            imageSource = Owner.GetImageSource("radeonpro.png");
                             break;
                         }
-                        m_ImageSource = mapping[i, 1];
+                        imageSource = mapping[i, 1];
                         break;
                     }
                     i++;
                 }
 
-                return m_ImageSource;
+                return imageSource;
             }
         }
 
@@ -387,7 +387,6 @@ namespace openglex
                 XmlNode item = m_DocMain.SelectSingleNode("//item[@text_id=\"" + GLview.Ids.IDS_COMPLIANCE.ToString() + "\"]");
                 if (item != null)
                 {
-                    XmlNodeList sbl = item.SelectNodes("//item[@name=\"PUSHS\"]"); // strings boxes
                     string[] p = GetStringFromIndex(IDS_VERSIONS).Split('.');
                     return p[0] + "." + p[1];
                 }
@@ -455,20 +454,20 @@ namespace openglex
                     {null, null},
                 };
                 int i = 0;
-                string m_LatestDriverUrl = null;
+                string latestDriverUrl = null;
                 string s = GetStringFromIndex(IDS_VENDORS);
 
                 while (mapping[i, 0] != null)
                 {
                     if (s.Contains(mapping[i, 0]))
                     {
-                        m_LatestDriverUrl = mapping[i, 1];
+                        latestDriverUrl = mapping[i, 1];
                         break;
                     }
                     i++;
                 }
 
-                return m_LatestDriverUrl;
+                return latestDriverUrl;
             }
         }
 

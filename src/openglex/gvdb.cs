@@ -304,8 +304,7 @@ namespace openglex
                 else
                 {
                     List<string> ret = new List<string>();
-                    XmlNodeList list2 = Node.SelectNodes("ref");
-                    foreach (XmlNode n in list2)
+                    foreach (XmlNode n in Node.SelectNodes("ref"))
                     {
                         ret.Add(n.Attributes["id"].Value);
                     }
@@ -324,8 +323,7 @@ namespace openglex
                 else
                 {
                     List<string> ret = new List<string>();
-                    XmlNodeList funcs = Node.SelectNodes("function");
-                    foreach (XmlNode f in funcs)
+                    foreach (XmlNode f in Node.SelectNodes("function"))
                     {
                         ret.Add(f.InnerText);
                     }
@@ -451,7 +449,6 @@ namespace openglex
             List<Extension> EXT = new List<Extension>();
             List<Renderer> REND = new List<Renderer>();
 
-            string savestuff;
             foreach (XmlNode n in SelectNodes("glview/extensions/ext"))
             {
                 Extension CEXT = new Extension();
@@ -475,13 +472,11 @@ namespace openglex
 
                 foreach (XmlNode r in n.SelectNodes("ref"))
                 {
-                    string text = r.Attributes["id"].Value;
-                    CEXT.refs.Add(text);
+                    CEXT.refs.Add(r.Attributes["id"].Value);
                 }
                 foreach (XmlNode r in n.SelectNodes("function"))
                 {
-                    string func = r.InnerText;
-                    CEXT.functions.Add(func);
+                    CEXT.functions.Add(r.InnerText);
                 }
                 EXT.Add(CEXT);
             }
@@ -500,11 +495,10 @@ namespace openglex
             }
 
             FileStream fs = new FileStream(Path, FileMode.Create);
-            savestuff = "GLB1";
             using (BinaryWriter w = new BinaryWriter(fs))
             {
                 w.Write(LastTimeUpdated.Ticks);
-                w.Write(System.Text.Encoding.ASCII.GetBytes(savestuff));
+                w.Write(System.Text.Encoding.ASCII.GetBytes("GLB1"));
                 w.Write(EXT.Count);
                 foreach (Extension EXTS in EXT)
                 {
@@ -926,12 +920,11 @@ namespace openglex
             string newAlias = parts[0] + "_" + szA;
             for (int i = 2; i < parts.Length; i++)
             {
-                string part = parts[i];
-                newAlias = newAlias + "_" + part;
+                newAlias = newAlias + "_" + parts[i];
             }
             if ((SelectSingleNode(ROOT_NAME + "/extensions/ext[@name=\"" + newAlias + "\"]") != null) && (newAlias != name))
             {
-                XmlAttribute a = (XmlAttribute)xExt.Attributes["alias"];
+                XmlAttribute a = xExt.Attributes["alias"];
                 if (a == null)
                 {
                     a = m_XmlDocument.CreateAttribute("alias");

@@ -62,7 +62,7 @@ namespace GLview.Export
         {
             String strName, s;
 
-            strName = (string)(Node.Attributes["name"].Value);
+            strName = Node.Attributes["name"].Value;
 
             switch (strName)
             {
@@ -76,9 +76,7 @@ namespace GLview.Export
                     s = Node.Attributes["text"].Value + " (" + Node.Attributes["value"].Value + ")";
                     break;
                 case "PUSHI":
-                    int i = Convert.ToInt32(Node.Attributes["text_id"].Value);
-                    string value = Node.Attributes["value"].Value;
-                    s = _bridge.GetString(i, true) + " (" + value + ")";
+                    s = _bridge.GetString(Convert.ToInt32(Node.Attributes["text_id"].Value), true) + " (" + Node.Attributes["value"].Value + ")";
                     break;
                 case "STR":
                     s = Node.Attributes["text"].Value;
@@ -107,15 +105,12 @@ namespace GLview.Export
                     s = String.Format(s, Node.Attributes["value0"].Value, Node.Attributes["value1"].Value);
                     break;
                 case "1B":
-                    int i1 = Convert.ToInt32(Node.Attributes["text_id"].Value);
-                    string b = Node.Attributes["value"].Value;
-                    s = _bridge.GetString(i1, true);
-                    s = s.Replace("%d", b);
+                    s = _bridge.GetString(Convert.ToInt32(Node.Attributes["text_id"].Value), true);
+                    s = s.Replace("%d", Node.Attributes["value"].Value);
                     break;
                 case "1I":
-                    int j = Convert.ToInt32(Node.Attributes["text_id"].Value);
                     string v = Node.Attributes["text"]?.Value ?? Node.Attributes["value"].Value;
-                    s = _bridge.GetString(j, true);
+                    s = _bridge.GetString(Convert.ToInt32(Node.Attributes["text_id"].Value), true);
                     s = s.Replace("%s", v).Replace("%u", v).Replace("%d", v);
                     break;
                 case "2F":
