@@ -31,7 +31,7 @@ public class OutlineTests
             "  • GL_NV_mesh_shader ✓\n",
             exporter.OutlineText(gl, gl.myExtensionsOrFeaturesTreeDocument));
         Assert.StartsWith("• Monitor: Generic PnP Monitor\n• Desktop mode: 1920 x 1080 x 32 bits, 144 Hz \n• Adapter RAM (12288 MB)\n• OpenGL 1.1 ✓\n",
-            exporter.OutlineText(gl, gl.myValidationLayers));
+            exporter.OutlineText(gl, gl.myMainTreeDocument));
 
         vkDevice vk = new vkDevice(viewer, 0);
         string vkText = exporter.OutlineText(vk, vk.myExtensionsOrFeaturesTreeDocument);
@@ -41,6 +41,6 @@ public class OutlineTests
         dxDevice dx = new dxDevice(viewer, 0);
         Assert.Equal("• Feature level (12_2)\n• Max texture size: 16384\n", exporter.OutlineText(dx, dx.myExtensionsOrFeaturesTreeDocument));
         Assert.Contains("  • Vendor ID: 4318\n  • DirectX version: 12.0\n  • Shader model: 6.7\n  • Compliance\n    • Compute shaders ✓\n",
-            exporter.OutlineText(dx, dx.myValidationLayers));
+            exporter.OutlineText(dx, dx.myMainTreeDocument));
     }
 }

@@ -98,7 +98,7 @@ namespace GLview
 
     public class gvBaseDevice : openglex.gvXmlBridge
     {
-        public XmlDocument myValidationLayers;
+        public XmlDocument myMainTreeDocument;
 
         public XmlDocument myExtensionsOrFeaturesTreeDocument;
 
@@ -120,7 +120,7 @@ namespace GLview
 
         public string GetDocMainText(int index)
         {
-            XmlNode node = myValidationLayers.SelectSingleNode("//item[@text_id=\"" + index.ToString() + "\"]");
+            XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@text_id=\"" + index.ToString() + "\"]");
             if (node != null)
             {
                 return node.Attributes["text"].Value;
@@ -130,7 +130,7 @@ namespace GLview
 
         public string GetDocMainValue(int index)
         {
-            XmlNode node = myValidationLayers.SelectSingleNode("//item[@text_id=\"" + index.ToString() + "\"]");
+            XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@text_id=\"" + index.ToString() + "\"]");
             if (node != null)
             {
                 return node.Attributes["value"].Value;
@@ -140,7 +140,7 @@ namespace GLview
 
         public void ReadTreeView(int index)
         {
-            myValidationLayers = LoadXmlDocument(myOwner.ClientGetMainTree(index));
+            myMainTreeDocument = LoadXmlDocument(myOwner.ClientGetMainTree(index));
             myExtensionsOrFeaturesTreeDocument = LoadXmlDocument(myOwner.ClientGetCapsAndExtTree(index));
         }
 
@@ -407,7 +407,7 @@ namespace GLview
         {
             get
             {
-                return myValidationLayers.SelectNodes("/tree/item/item").Item(myIndex).Attributes["text"].Value;
+                return myMainTreeDocument.SelectNodes("/tree/item/item").Item(myIndex).Attributes["text"].Value;
             }
         }
 
@@ -431,11 +431,11 @@ namespace GLview
         {
             get
             {
-                if (myValidationLayers == null)
+                if (myMainTreeDocument == null)
                 {
                     return null;
                 }
-                XmlNode node = myValidationLayers.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
+                XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
                 if (node != null)
                 {
                     XmlDocument doc = new XmlDocument();
@@ -472,11 +472,11 @@ namespace GLview
         {
             get 
             {
-                if (myValidationLayers == null)
+                if (myMainTreeDocument == null)
                 {
                     return null;
                 }
-                XmlNode node = myValidationLayers.SelectSingleNode("//item[@uid=\"" + this.myIndex.ToString() + "\"]");
+                XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@uid=\"" + this.myIndex.ToString() + "\"]");
                 if (node != null)
                 {
                     return node.Attributes["text"].Value;
@@ -489,12 +489,12 @@ namespace GLview
         {
             get 
             {
-                if (myValidationLayers == null)
+                if (myMainTreeDocument == null)
                 {
                     return null;
                 }
                 int id = 100;
-                XmlNode node = myValidationLayers.SelectSingleNode("//item[@uid=\"" + this.myIndex.ToString() + "\"]");
+                XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@uid=\"" + this.myIndex.ToString() + "\"]");
                 if (node != null)
                 {
                     XmlNode index = node.SelectSingleNode(".//item[@uid=\"" + id.ToString() + "\"]");
@@ -550,11 +550,11 @@ namespace GLview
         {
             get
             {
-                if (myValidationLayers == null)
+                if (myMainTreeDocument == null)
                 {
                     return null;
                 }
-                XmlNode node = myValidationLayers.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
+                XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
                 if (node != null)
                 {
                     XmlDocument doc = new XmlDocument();
@@ -615,9 +615,9 @@ namespace GLview
         {
             get
             {
-                string[] NoProfile = { "No Acceleration", "Core Profile 2.0", "Forward Context 3.0" };
-                string[] NoAcceleration = { "No Acceleration", "Core Profile 2.0", "Forward Context 3.0", "Forward Context 3.1", "Forward Context 3.2", "Forward Context 3.3", "Forward Context 4.0", "Forward Context 4.1", "Forward Context 4.2", "Forward Context 4.3", "Forward Context 4.4", "Forward Context 4.5", "Forward Context 4.6" };
-                return openglex.TestUnit.FastBoot ? NoProfile : NoAcceleration;
+                string[] tests = { "No Acceleration", "Core Profile 2.0", "Forward Context 3.0" };
+                string[] prod = { "No Acceleration", "Core Profile 2.0", "Forward Context 3.0", "Forward Context 3.1", "Forward Context 3.2", "Forward Context 3.3", "Forward Context 4.0", "Forward Context 4.1", "Forward Context 4.2", "Forward Context 4.3", "Forward Context 4.4", "Forward Context 4.5", "Forward Context 4.6" };
+                return openglex.TestUnit.FastBoot ? tests : prod;
             }
         }
         public string m_Context
@@ -688,7 +688,7 @@ namespace GLview
         {
             get
             {
-                XmlNode node = myValidationLayers.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
+                XmlNode node = myMainTreeDocument.SelectSingleNode("//item[@text_id=\"" + Ids.IDS_COMPLIANCE.ToString() + "\"]");
                 if (node != null)
                 {
                     string[] parts = GetStringFromIndex(Ids.IDS_VERSIONS).Split('.');

@@ -20,7 +20,7 @@ namespace GLview
         {
             Export.XmlTreeTextExporter exporter = new Export.XmlTreeTextExporter();
             Console.WriteLine(device.Header);
-            Console.Write(exporter.OutlineText(device, device.myValidationLayers));
+            Console.Write(exporter.OutlineText(device, device.myMainTreeDocument));
             Console.Write(exporter.OutlineText(device, device.myExtensionsOrFeaturesTreeDocument));
             Console.WriteLine();
         }

@@ -55,7 +55,7 @@ namespace openglex
                 XmlElement optEl = doc.CreateElement("option");
                 XmlElement anisoEl = doc.CreateElement("anisotropy");
                 XmlElement multisampleEl = doc.CreateElement("multisample");
-                XmlElement textureL2El = doc.CreateElement("texturelod");
+                XmlElement textureLodEl = doc.CreateElement("texturelod");
                 XmlElement renderer = doc.CreateElement("renderer");
                 XmlElement pixelFormat = doc.CreateElement("pixelformat");
                 XmlElement fbEnableEl = doc.CreateElement("fbenable");
@@ -134,7 +134,7 @@ namespace openglex
                 optEl.InnerText = val.ToString();
                 anisoEl.InnerText = anisotropy.ToString();
                 multisampleEl.InnerText = multisample.ToString();
-                textureL2El.InnerText = textureLod.ToString();
+                textureLodEl.InnerText = textureLod.ToString();
                 pixelFormat.InnerText = SelectedPixelFormat == null ? "" : SelectedPixelFormat.ToString();
                 fbEnableEl.InnerText = fbEnable.ToString();
                 fbFormatEl.InnerText = fbFormat.ToString();
@@ -174,7 +174,7 @@ namespace openglex
                 root.AppendChild(optEl);
                 root.AppendChild(anisoEl);
                 root.AppendChild(multisampleEl);
-                root.AppendChild(textureL2El);
+                root.AppendChild(textureLodEl);
                 root.AppendChild(pixelFormat);
                 root.AppendChild(fbEnableEl);
                 root.AppendChild(durationEl);

@@ -446,52 +446,52 @@ namespace openglex
 
         public void SaveAsBinary(string Path, int version)
         {
-            List<Extension> EXT = new List<Extension>();
-            List<Renderer> REND = new List<Renderer>();
+            List<Extension> extensions = new List<Extension>();
+            List<Renderer> renderers = new List<Renderer>();
 
             foreach (XmlNode n in SelectNodes("glview/extensions/ext"))
             {
-                Extension CEXT = new Extension();
-                CEXT.name = n.Attributes["name"].Value;
-                CEXT.refs = new List<string>();
-                CEXT.functions = new List<string>();
-                CEXT.core = n.Attributes["core"] != null ? n.Attributes["core"].Value : null;
-                CEXT.status = n.Attributes["status"] != null ? n.Attributes["status"].Value : null;
-                CEXT.cat = n.Attributes["cat"] != null ? n.Attributes["cat"].Value : null;
-                CEXT.specs = n.Attributes["specs"] != null ? n.Attributes["specs"].Value : null;
-                CEXT.date = n.Attributes["date"] != null ? n.Attributes["date"].Value : null;
-                CEXT.alias = n.Attributes["alias"] != null ? n.Attributes["alias"].Value : null;
-                CEXT.spec = n.Attributes["spec"] != null ? n.Attributes["spec"].Value : null;
-                CEXT.req = n.Attributes["req"] != null ? n.Attributes["req"].Value : null;
-                CEXT.depends = n.Attributes["depends"] != null ? n.Attributes["depends"].Value : null;
-                CEXT.affects = n.Attributes["affects"] != null ? n.Attributes["affects"].Value : null;
+                Extension ext = new Extension();
+                ext.name = n.Attributes["name"].Value;
+                ext.refs = new List<string>();
+                ext.functions = new List<string>();
+                ext.core = n.Attributes["core"] != null ? n.Attributes["core"].Value : null;
+                ext.status = n.Attributes["status"] != null ? n.Attributes["status"].Value : null;
+                ext.cat = n.Attributes["cat"] != null ? n.Attributes["cat"].Value : null;
+                ext.specs = n.Attributes["specs"] != null ? n.Attributes["specs"].Value : null;
+                ext.date = n.Attributes["date"] != null ? n.Attributes["date"].Value : null;
+                ext.alias = n.Attributes["alias"] != null ? n.Attributes["alias"].Value : null;
+                ext.spec = n.Attributes["spec"] != null ? n.Attributes["spec"].Value : null;
+                ext.req = n.Attributes["req"] != null ? n.Attributes["req"].Value : null;
+                ext.depends = n.Attributes["depends"] != null ? n.Attributes["depends"].Value : null;
+                ext.affects = n.Attributes["affects"] != null ? n.Attributes["affects"].Value : null;
                 if (n.Attributes["number"] != null)
                 {
-                    int.TryParse(n.Attributes["number"].Value, out CEXT.number);
+                    int.TryParse(n.Attributes["number"].Value, out ext.number);
                 }
 
                 foreach (XmlNode r in n.SelectNodes("ref"))
                 {
-                    CEXT.refs.Add(r.Attributes["id"].Value);
+                    ext.refs.Add(r.Attributes["id"].Value);
                 }
                 foreach (XmlNode r in n.SelectNodes("function"))
                 {
-                    CEXT.functions.Add(r.InnerText);
+                    ext.functions.Add(r.InnerText);
                 }
-                EXT.Add(CEXT);
+                extensions.Add(ext);
             }
 
             foreach (XmlNode n in SelectNodes("glview/renderers/renderer"))
             {
-                Renderer CREND = new Renderer();
-                CREND.name = n.Attributes["name"].Value;
-                CREND.vendor = n.Attributes["vendor"].Value;
-                CREND.version = n.Attributes["version"].Value;
-                CREND.os = n.Attributes["os"].Value;
-                CREND.id = n.Attributes["id"].Value;
-                CREND.date = n.Attributes["date"] != null ? n.Attributes["date"].Value : null;
+                Renderer renderer = new Renderer();
+                renderer.name = n.Attributes["name"].Value;
+                renderer.vendor = n.Attributes["vendor"].Value;
+                renderer.version = n.Attributes["version"].Value;
+                renderer.os = n.Attributes["os"].Value;
+                renderer.id = n.Attributes["id"].Value;
+                renderer.date = n.Attributes["date"] != null ? n.Attributes["date"].Value : null;
 
-                REND.Add(CREND);
+                renderers.Add(renderer);
             }
 
             FileStream fs = new FileStream(Path, FileMode.Create);
@@ -499,16 +499,16 @@ namespace openglex
             {
                 w.Write(LastTimeUpdated.Ticks);
                 w.Write(System.Text.Encoding.ASCII.GetBytes("GLB1"));
-                w.Write(EXT.Count);
-                foreach (Extension EXTS in EXT)
+                w.Write(extensions.Count);
+                foreach (Extension ext in extensions)
                 {
-                    EXTS.Serialize(w);
+                    ext.Serialize(w);
                 }
 
-                w.Write(REND.Count);
-                foreach (Renderer RD in REND)
+                w.Write(renderers.Count);
+                foreach (Renderer renderer in renderers)
                 {
-                    RD.Serialize(w);
+                    renderer.Serialize(w);
                 }
             }
         }
@@ -563,40 +563,40 @@ namespace openglex
 
         public IOrderedEnumerable<gvVendor> SelectVendorFromRenderers(IList addedItems, string searchPattern)
         {
-            Dictionary<string, gvVendor> hashEXT = new Dictionary<string, gvVendor>();
+            Dictionary<string, gvVendor> hashVendors = new Dictionary<string, gvVendor>();
             foreach (gvRenderer p in addedItems)
             {
-                gvVendor VD = mRenderersToVendor[p.vendor];
-                if (VD != null)
+                gvVendor vendor = mRenderersToVendor[p.vendor];
+                if (vendor != null)
                 {
-                    hashEXT[p.vendor] = VD;
+                    hashVendors[p.vendor] = vendor;
                 }
             }
-            return new List<gvVendor>(hashEXT.Values).OrderBy(p => p.name);
+            return new List<gvVendor>(hashVendors.Values).OrderBy(p => p.name);
         }
 
         public IOrderedEnumerable<gvRenderer> SelectRenderersFromExtensions(IList addedItems, string searchPattern)
         {
-            Dictionary<string, gvRenderer> hashEXT = new Dictionary<string, gvRenderer>();
+            Dictionary<string, gvRenderer> hashRenderers = new Dictionary<string, gvRenderer>();
             foreach (gvExtension p in addedItems)
             {
                 foreach (string id in p.refs)
                 {
                     if (mTableRenderers.ContainsKey(id))
                     {
-                        gvRenderer R = mTableRenderers[id];
-                        if (R != null)
+                        gvRenderer renderer = mTableRenderers[id];
+                        if (renderer != null)
                         {
-                            hashEXT[id] = R;
+                            hashRenderers[id] = renderer;
                         }
                     }
                 }
             }
-            return new List<gvRenderer>(hashEXT.Values).OrderBy(p => p.name);
+            return new List<gvRenderer>(hashRenderers.Values).OrderBy(p => p.name);
         }
         public IOrderedEnumerable<gvRenderer> SelectRenderersFromVendors(IList addedItems, string pattern)
         {
-            Dictionary<string, gvRenderer> hashEXT = new Dictionary<string, gvRenderer>();
+            Dictionary<string, gvRenderer> hashRenderers = new Dictionary<string, gvRenderer>();
 
             foreach (gvVendor q in addedItems)
             {
@@ -606,13 +606,13 @@ namespace openglex
                     {
                         if (MatchOs(v.os) && MatchPattern(v.name, pattern))
                         {
-                            hashEXT[v.name] = v;
+                            hashRenderers[v.name] = v;
                         }
                     }
                 }
             }
 
-            return new List<gvRenderer>(hashEXT.Values).OrderBy(p => p.name);
+            return new List<gvRenderer>(hashRenderers.Values).OrderBy(p => p.name);
         }
 
         private gvVendor FindVendor(string v)
@@ -646,7 +646,7 @@ namespace openglex
             mVendorToRenderers = new Dictionary<string, List<gvRenderer>>();
             mRenderersToVendor = new Dictionary<string, gvVendor>();
             mTableRenderers = new Dictionary<string, gvRenderer>();
-            Dictionary<string, gvRenderer> ReverseLookup = new Dictionary<string, gvRenderer>();
+            Dictionary<string, gvRenderer> reverseLookup = new Dictionary<string, gvRenderer>();
             foreach (var v in Renderers)
             {
                 string szVersion = v.version;
@@ -664,12 +664,12 @@ namespace openglex
                 {
                     mRendererToVersion[v.id] = szVersion.CompareTo(mRendererToVersion[v.id]) > 0 ? szVersion : mRendererToVersion[v.id];
                 }
-                ReverseLookup[v.id] = v;
+                reverseLookup[v.id] = v;
                 if (!mVendorToRenderers.ContainsKey(v.vendor))
                 {
-                    List<gvRenderer> LV = new List<gvRenderer>();
-                    LV.Add(v);
-                    mVendorToRenderers[v.vendor] = LV;
+                    List<gvRenderer> renderers = new List<gvRenderer>();
+                    renderers.Add(v);
+                    mVendorToRenderers[v.vendor] = renderers;
                 }
                 else
                 {
@@ -681,9 +681,9 @@ namespace openglex
             {
                 foreach (string id in extension.refs)
                 {
-                    if (ReverseLookup.ContainsKey(id))
+                    if (reverseLookup.ContainsKey(id))
                     {
-                        gvRenderer val = ReverseLookup[id];
+                        gvRenderer val = reverseLookup[id];
                         if (!mRendererToExtensions.ContainsKey(val.id))
                         {
                             List<gvExtension> list = new List<gvExtension>();
@@ -913,11 +913,11 @@ namespace openglex
             }
         }
 
-        public void FixAlias(XmlNode xExt, string szA)
+        public void FixAlias(XmlNode xExt, string szVendor)
         {
             string name = xExt.Attributes["name"].Value;
             string[] parts = name.Split('_');
-            string newAlias = parts[0] + "_" + szA;
+            string newAlias = parts[0] + "_" + szVendor;
             for (int i = 2; i < parts.Length; i++)
             {
                 newAlias = newAlias + "_" + parts[i];
@@ -966,9 +966,9 @@ namespace openglex
 
             if (list.Count > 0)
             {
-                foreach (XmlNode XN in list)
+                foreach (XmlNode node in list)
                 {
-                    if (XN.Attributes["version"].Value == szVersion)
+                    if (node.Attributes["version"].Value == szVersion)
                     {
                         return null;
                     }
