@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
-using System.Xml.Linq;
-using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 using System.Collections.ObjectModel;
 using System.Xml;
-using System.Runtime.InteropServices.ComTypes;
-using System.Management;
 
 
 namespace GLview

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using System.Security.Policy;
 
 using System.Runtime.InteropServices;
 
